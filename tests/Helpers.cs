@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Drives the game as a user does: a start of the player, then its commands; what it printed is
+/// read back. The saved data lives in a file of the tests' own, fresh for each start unless kept.
+/// </summary>
+static class Play
+{
+	static StringWriter s_Out = new StringWriter();
+	public static readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "pumpkin-tests-" + Environment.ProcessId + ".dat");
+
+	public static void Boot(string szScene, bool bKeepSavedData = false)
+	{
+		Environment.SetEnvironmentVariable("PREFS_FILE", PrefsFile);
+		if (!bKeepSavedData)
+			File.Delete(PrefsFile);
+		s_Out = new StringWriter();
+		Player.Boot(szScene, s_Out);
+	}
+
+	/// <summary>
+	/// Runs the commands and returns what they printed.
+	/// </summary>
+	public static string Do(params string[] commands)
+	{
+		int iStart = s_Out.GetStringBuilder().Length;
+		foreach (string szCommand in commands)
+			Player.Command(szCommand);
+		return s_Out.ToString().Substring(iStart);
+	}
+
+	public static string All { get { return s_Out.ToString(); } }
+
+	/// <summary>
+	/// Main's menu, then a game started past the how-to-play panel, conveyor rolling.
+	/// </summary>
+	public static void Game(int iSeed = 1)
+	{
+		Boot("Main");
+		UnityEngine.Random.seed = iSeed;
+		Do("wait 1", "press PlayButton", "press InGameHowToPlayPanelCloseButton", "wait 2.1");
+	}
+
+	public static T Get<T>(object target, string szField)
+	{
+		return (T)Field(target, szField).GetValue(target);
+	}
+
+	public static void Set(object target, string szField, object value)
+	{
+		Field(target, szField).SetValue(target, value);
+	}
+
+	static FieldInfo Field(object target, string szField)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+			if (t.GetField(szField, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f)
+				return f;
+		throw new ArgumentException(szField);
+	}
+}
