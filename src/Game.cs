@@ -1376,6 +1376,8 @@ public class Game : DTMonoBehaviour
 		m_HudTopBar.gameObject.SetActive(false);
 
 		DoFlash(0.5f, 0.5f);
+
+		StartAd();
 	}
 
 	public void RestartGameplay()

@@ -42,6 +42,8 @@ public class GameInit : MonoBehaviour
       szFontRef = m_szFontSD;
     }
 
+    tk2dSystem.CurrentPlatform = szTextureScale;
+
     print("###Game Init - tk2d: " + tk2dSystem.CurrentPlatform + " NGUI: " + szUIAtlasRef + ", " + szFontRef);
 
     // The scene named in m_szNextLevel replaces this one straight after the choice is printed.

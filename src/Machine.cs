@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Machine : DTMonoBehaviour
 {
-  AudioClip m_SteamSound;
+  public AudioClip m_SteamSound;
   DTFlashAnimator m_Animator;
 
   void Awake ()

@@ -91,8 +91,8 @@ class Maths
 	/// </summary>
 	public static int RandomInt (int iRange)
 	{
-		// Returns 0 to iRange - 1, and iRange itself in the rare case Random.value is 1.
-		return Mathf.FloorToInt (Random.value * iRange);
+		// Returns 0 to iRange - 1.
+		return Mathf.Min (Mathf.FloorToInt (Random.value * iRange), iRange - 1);
 	}
 	
 	/// <summary>

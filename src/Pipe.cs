@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Pipe : DTMonoBehaviour
 {
-  AudioClip m_SteamSound;
+  public AudioClip m_SteamSound;
   DTFlashAnimator m_Animator;
 
   void Awake ()
