@@ -1,6 +1,7 @@
 // Stand-in for the AdMob plug-in, an ad service: it serves a placeholder ad. A request answers at
 // once with the received event, or, while a test has set StandInFailure, with the failed event and
-// that text; showing and removing print "ad ..." lines.
+// that text, or, while a test has set StandInNoAnswer, not at all; showing and removing print
+// "ad ..." lines.
 using System;
 using UnityEngine;
 
@@ -16,6 +17,7 @@ public static class AdMob
 	public static event Action<string> interstitialFailedToReceiveAdEvent;
 
 	public static string StandInFailure;
+	public static bool StandInNoAnswer;
 
 	internal static void Reset()
 	{
@@ -24,6 +26,7 @@ public static class AdMob
 		interstitialReceivedAdEvent = null;
 		interstitialFailedToReceiveAdEvent = null;
 		StandInFailure = null;
+		StandInNoAnswer = false;
 	}
 
 	public static void init(string androidPublisherID, string iosPublisherID)
@@ -48,6 +51,8 @@ public static class AdMob
 
 	public static void requestInterstital(string androidAdID, string iosAdID)
 	{
+		if (StandInNoAnswer)
+			return;
 		if (StandInFailure != null)
 			interstitialFailedToReceiveAdEvent?.Invoke(StandInFailure);
 		else
