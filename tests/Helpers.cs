@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -45,6 +47,47 @@ static class Play
 		Boot("Main");
 		UnityEngine.Random.seed = iSeed;
 		Do("wait 1", "press PlayButton", "press InGameHowToPlayPanelCloseButton", "wait 2.1");
+	}
+
+	/// <summary>
+	/// Main's menu, then a new game at its start, before the first criterion: no pumpkin comes yet.
+	/// </summary>
+	public static Game NewGame()
+	{
+		Boot("Main");
+		Do("wait 1", "press PlayButton", "press InGameHowToPlayPanelCloseButton", "wait 0.2");
+		return global::Game.Instance;
+	}
+
+	/// <summary>
+	/// The object of that name in the loaded scene, active or not.
+	/// </summary>
+	public static GameObject Obj(string szName)
+	{
+		return World.Objects().First(go => go.name == szName);
+	}
+
+	public static List<Pumpkin> Pumpkins()
+	{
+		return Get<List<Pumpkin>>(global::Game.Instance, "m_Pumpkins");
+	}
+
+	/// <summary>
+	/// Takes a pumpkin of that class from the game's pool and puts it on the belt at x, as a spawn
+	/// does.
+	/// </summary>
+	public static Pumpkin Place(string szClass, bool bPossessed, float x)
+	{
+		List<Pumpkin> pool = Get<List<Pumpkin>>(global::Game.Instance, "m_AllPumpkins");
+		Pumpkin pumpkin = pool.First(p => p.m_MCClass == szClass + "_pumpkin_anime");
+		pool.Remove(pumpkin);
+		pumpkin.ResetPumpkin();
+		pumpkin.m_bPossessed = bPossessed;
+		pumpkin.m_bCheckedActive = true;
+		Pumpkins().Add(pumpkin);
+		pumpkin.gameObject.SetActive(true);
+		pumpkin.transform.position = new Vector3(x, -120, 300);
+		return pumpkin;
 	}
 
 	public static T Get<T>(object target, string szField)
