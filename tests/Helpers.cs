@@ -50,12 +50,15 @@ static class Play
 	}
 
 	/// <summary>
-	/// Main's menu, then a new game at its start, before the first criterion: no pumpkin comes yet.
+	/// Main's menu, then a new game held at its start, criterion orange: the belt stands and no
+	/// pumpkin comes but those a test places.
 	/// </summary>
 	public static Game NewGame()
 	{
 		Boot("Main");
-		Do("wait 1", "press PlayButton", "press InGameHowToPlayPanelCloseButton", "wait 0.2");
+		Do("wait 1", "press PlayButton", "press InGameHowToPlayPanelCloseButton");
+		Set(global::Game.Instance, "m_iGameplayState", global::Game.GameplayState_HowToPlay);
+		Do("wait 0.2");
 		return global::Game.Instance;
 	}
 

@@ -1,0 +1,201 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GameTests
+{
+	static readonly string[] Colours = { "Orange", "Green", "Brown", "Yellow", "Red", "White" };
+
+	static int Lives { get { return Play.Get<int>(Game.Instance, "m_iLives"); } }
+	static int Score { get { return Play.Get<int>(Game.Instance, "m_iScore"); } }
+
+	[Fact]
+	public void ANewGameShowsTheHudAndOnTheFirstGameTheHowToPlayPanelThenDrawsACriterionAndStartsTheBelt()
+	{
+		Play.Boot("Main");
+		string output = Play.Do("wait 1", "press PlayButton", "show");
+		Assert.Contains("LivesLabel \"100%\"", output);
+		Assert.Contains("ScoreLabel \"0\"", output);
+		Assert.Contains("InGameHowToPlayPanelCloseButton button", output);
+		Assert.DoesNotContain("AlarmSound", Play.Do("wait 3"));
+
+		output = Play.Do("press InGameHowToPlayPanelCloseButton", "wait 1", "show");
+		Assert.Contains("play AlarmSound", output);
+		Assert.Contains("RedLight redlight_LongFlash", output);
+		Assert.Contains("MainScreen monitorscreen_Transition", output);
+		output = Play.Do("wait 1.1", "show");
+		Assert.Contains("MainScreen monitorscreen_" + Colours[Play.Get<int>(Game.Instance, "m_iCriteria")], output);
+		Assert.Contains("play ConveyorStartSound", output);
+	}
+
+	[Fact]
+	public void TheConveyorBringsPumpkinsFromTheRightAHundredApartAtTheBeltSpeed()
+	{
+		Play.Game(3);
+		Play.Do("wait 4");
+		float[] xs = Play.Pumpkins().Where(p => !p.m_bStackMode).Select(p => p.transform.position.x).ToArray();
+		Assert.True(xs.Length >= 3);
+		for (int i = 1; i < xs.Length; i++)
+			Assert.InRange(xs[i] - xs[i - 1], 96, 100.01f);
+		Play.Do("wait 1");
+		float[] later = Play.Pumpkins().Where(p => !p.m_bStackMode).Select(p => p.transform.position.x).Take(xs.Length).ToArray();
+		Assert.Equal(xs[0] - 90, later[0], 1);
+		Assert.Equal(90 / 300f * 0.1f, Play.Obj("Belt1").GetComponent<DTFlashAnimator>().m_fAnimSpeed, 3);
+		Assert.Equal(1 + 90 / 300f * 10, Play.Obj("Engine").GetComponent<DTFlashAnimator>().m_fAnimSpeed, 3);
+	}
+
+	[Fact]
+	public void ANewCriterionComesOnceTheBatchHasPassedTheMiddle()
+	{
+		Play.Game(5);
+		Play.Set(Game.Instance, "m_iCriteriaSpawns", 1);
+		int iCriteria = Play.Get<int>(Game.Instance, "m_iCriteria");
+		Assert.DoesNotContain("AlarmSound", Play.Do("wait 7.5"));
+		Assert.Contains("play AlarmSound", Play.Do("wait 1"));
+		Assert.NotEqual(iCriteria, Play.Get<int>(Game.Instance, "m_iCriteria"));
+	}
+}
+
+public class CrushTests
+{
+	static int Lives { get { return Play.Get<int>(Game.Instance, "m_iLives"); } }
+	static int Score { get { return Play.Get<int>(Game.Instance, "m_iScore"); } }
+
+	[Fact]
+	public void ATapOnTheLeftStrikesAndHitsThePumpkinUnderTheCrusher()
+	{
+		Play.Game(7);
+		Pumpkin target = null;
+		for (int i = 0; i < 400 && target == null; i++)
+		{
+			Play.Do("wait 0.034");
+			target = Play.Pumpkins().FirstOrDefault(p => !p.m_bStackMode && p.transform.position.x < -110);
+		}
+		string output = Play.Do("tap 100 400", "show", "wait 0.5");
+		Assert.Contains("Crusher crusher_crush1 x=-150", output);
+		Assert.Contains("play CrushSound", output);
+		Assert.True(target.m_bTriedCrushing);
+		Assert.True(Score == 1 || Lives < 100);
+		Assert.Equal(100, Play.Get<float>(Game.Instance, "m_fTargetConveyorSpeed"));
+	}
+
+	[Fact]
+	public void EachKindOfPumpkinScoresOrCostsAsTheRulesSay()
+	{
+		Game game = Play.NewGame();
+		Play.Place("Sugarpie", false, -95);
+		Play.Do("tap 100 400", "wait 0.6");
+		Assert.Equal(100, Lives);
+
+		Play.Place("Sugarpie", true, -150);
+		string output = Play.Do("tap 100 400", "wait 0.6", "show");
+		Assert.Equal(1, Score);
+		Assert.Equal(1, PlayerInfo.GetInstance().m_iTotal);
+		Assert.Contains("ScoreLabel \"1\"", output);
+
+		Play.Place("Sugarpie", false, -150);
+		output = Play.Do("tap 100 400", "wait 0.1", "show", "wait 0.5");
+		Assert.Equal(90, Lives);
+		Assert.Contains("play FailSound", output);
+		Assert.Contains("RedLight redlight_Flash", output);
+
+		Play.Place("Unripe", true, -150);
+		Play.Do("tap 100 400", "wait 0.6");
+		Assert.Equal(80, Lives);
+
+		Play.Place("Bombmutant", true, -150);
+		output = Play.Do("tap 100 400", "wait 0.1", "show", "wait 0.5");
+		Assert.Equal(40, Lives);
+		Assert.Contains("play ScreamSound", output);
+		Assert.Contains("RedLight redlight_LongFlash", output);
+
+		Play.Place("Heal", false, -150);
+		Assert.Contains("play LifeUpSound", Play.Do("tap 100 400", "wait 0.6"));
+		Assert.Equal(50, Lives);
+		Assert.Equal(1, Score);
+	}
+
+	[Fact]
+	public void AMutantMorphsAndWalksOffUnderACrushButDiesToASuperCrush()
+	{
+		Play.NewGame();
+		Pumpkin mutant = Play.Place("Spikemutant", true, -150);
+		string output = Play.Do("tap 100 400", "wait 0.8", "show");
+		Assert.Contains("play HitSound", output);
+		Assert.Contains("Spikemutant_pumpkin_anime(Clone) mutant_walk", output);
+		float x = mutant.transform.position.x;
+		Play.Do("wait 1");
+		Assert.Equal(x - 70, mutant.transform.position.x, 0);
+		Assert.Equal(0, Score);
+
+		Play.Place("Spikemutant", true, -150);
+		Assert.Contains("play BigExplosionSound", Play.Do("tap 400 400", "wait 0.6"));
+		Assert.Equal(1, Score);
+		Assert.Equal(1, Play.Get<int>(Game.Instance, "m_iSpikes"));
+	}
+
+	[Fact]
+	public void ACrushTakesOnlyTheTopOfAStackWhileASuperCrushTakesBoth()
+	{
+		Play.NewGame();
+		Pumpkin bottom = Play.Place("Sugarpie", true, -150);
+		Pumpkin top = Play.Place("Sugarpie", true, -150);
+		top.m_bStackMode = true;
+		bottom.SetStackedPumpkin(top);
+		Play.Do("tap 100 400", "wait 0.6");
+		Assert.False(bottom.m_bCrushed);
+		Assert.False(bottom.CanBeCrushed());
+		Assert.Equal("pumpkin_explode", top.GetComponent<DTFlashAnimator>().GetCurrentAnim().m_szName);
+
+		bottom = Play.Place("Sugarpie", true, -150);
+		top = Play.Place("Sugarpie", true, -150);
+		top.m_bStackMode = true;
+		bottom.SetStackedPumpkin(top);
+		Play.Do("tap 400 400", "wait 0.6");
+		Assert.True(bottom.m_bCrushed);
+		Assert.Equal("pumpkin_explode", bottom.GetComponent<DTFlashAnimator>().GetCurrentAnim().m_szName);
+	}
+
+	[Fact]
+	public void ThreeSuperCrushesInARowOverloadTheCrusher()
+	{
+		Play.NewGame();
+		string output = Play.Do("tap 400 400", "show", "wait 0.6", "show");
+		Assert.Contains("Crusher crusher_crush2", output);
+		Assert.Contains("Light1 sprite", output);
+		Assert.DoesNotContain("Light2", output);
+		output = Play.Do("tap 400 400", "wait 0.6", "tap 400 400", "show", "wait 0.6", "show");
+		Assert.Contains("play SteamSound 1", output);
+		Assert.Contains("Machine machine_steam", output);
+		Assert.Contains("Pipe pipe_steam", output);
+		Assert.Contains("RedLight redlight_VeryLongFlash", output);
+		Assert.Contains("play ScreamSound", output);
+		Assert.Contains("Light3 sprite", output);
+		Assert.DoesNotContain("crusher_crush2", Play.Do("tap 400 400", "show"));
+		Assert.Contains("Light3", Play.Do("wait 2", "show"));
+		Assert.DoesNotContain("Light1", Play.Do("wait 2", "show"));
+	}
+
+	[Fact]
+	public void OneSuperCrushClearsItsLightAfterOneAndAHalfSeconds()
+	{
+		Play.NewGame();
+		Assert.Contains("Light1", Play.Do("tap 400 400", "wait 1.3", "show"));
+		Assert.DoesNotContain("Light1", Play.Do("wait 0.3", "show"));
+	}
+
+	[Fact]
+	public void LivesStayBetweenZeroAndAHundredAndTheSpeedStepShrinksAsTheBeltSpeedsUp()
+	{
+		Game game = Play.NewGame();
+		game.GainLives(10);
+		Assert.Equal(100, Lives);
+		game.TakeLives(150);
+		Assert.Equal(0, Lives);
+		foreach ((float fSpeed, float fStep) in new[] { (59f, 15f), (60f, 10f), (119f, 10f), (120f, 5f), (180f, 2f), (239f, 2f), (240f, 1f), (300f, 1f) })
+		{
+			Play.Set(game, "m_fTargetConveyorSpeed", fSpeed);
+			Assert.Equal(fStep, game.GetSpeedIncrement());
+		}
+	}
+}
