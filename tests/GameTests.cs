@@ -199,3 +199,124 @@ public class CrushTests
 		}
 	}
 }
+
+public class BeltTests
+{
+	static int Lives { get { return Play.Get<int>(Game.Instance, "m_iLives"); } }
+
+	/// <summary>
+	/// A rolling game whose criterion is orange, with nothing of its own yet near the scanner or
+	/// the left edge.
+	/// </summary>
+	static Game Rolling(int iSeed = 11)
+	{
+		Play.Game(iSeed);
+		Play.Set(Game.Instance, "m_iCriteria", Game.Criteria_Orange);
+		return Game.Instance;
+	}
+
+	[Fact]
+	public void HoldingTheRightPartScansAndEachPumpkinPassingTheScanPointFlashesOnce()
+	{
+		Rolling();
+		Pumpkin bad = Play.Place("Sugarpie", true, 60);
+		string output = Play.Do("hold 900 400 0.2", "show");
+		Assert.Contains("play ScanSound 1", output);
+		Assert.Contains("play ScanFailSound", output);
+		Assert.Contains("FailDisplay sprite", output);
+		Assert.Contains("RedLight redlight_Flash", output);
+		Assert.Contains("Sugarpie_pumpkin_anime(Clone) pumpkin_flash", output);
+		Assert.True(bad.m_bScanned);
+
+		Play.Place("Bombmutant", false, 60);
+		Assert.Contains("play ScanWarningSound", Play.Do("hold 900 400 0.4"));
+		Play.Place("Sugarpie", false, 60);
+		output = Play.Do("hold 900 400 1");
+		Assert.Single(output.Split('\n').Where(line => line.Contains("play ScanPassSound")));
+		Play.Place("skullmutant", true, 60);
+		Assert.Contains("play ScanFailSound", Play.Do("hold 900 400 0.4"));
+	}
+
+	[Fact]
+	public void TheScanStopsWhenTheChargeRunsOutAndTheChargeRefillsAfter()
+	{
+		Game game = Rolling();
+		ScanMonitor scanner = Play.Obj("ScanMonitor").GetComponent<ScanMonitor>();
+		Play.Do("hold 900 400 2");
+		Assert.False(scanner.IsScanning());
+		Assert.Equal(0.4f, Play.Get<float>(scanner, "m_fCharge"), 1);
+		Play.Do("wait 2", "hold 900 400 4");
+		Assert.Equal(0.27f, Play.Get<float>(scanner, "m_fCharge"), 1);
+	}
+
+	[Fact]
+	public void MissedPumpkinsCostLivesButAnEscapingBombOnlyExplodes()
+	{
+		Rolling();
+		GameCamera camera = Play.Obj("GameCamera").GetComponent<GameCamera>();
+		Play.Place("Sugarpie", false, -505);
+		Play.Do("wait 0.2");
+		Assert.Equal(100, Lives);
+
+		Play.Place("Sugarpie", true, -510);
+		string output = Play.Do("wait 0.1", "show");
+		Assert.Equal(90, Lives);
+		Assert.Contains("play FailSound", output);
+		Assert.Contains("RedLight redlight_Flash", output);
+		Assert.NotEqual(Vector3.zero, camera.transform.position);
+
+		Play.Place("skullmutant", true, -510);
+		Assert.Contains("RedLight redlight_LongFlash", Play.Do("wait 0.1", "show"));
+		Assert.Equal(70, Lives);
+
+		Play.Place("Bombmutant", true, -510);
+		output = Play.Do("wait 0.1", "show");
+		Assert.Contains("play EdgeExplosionSound", output);
+		Assert.Contains("Bombmutant_pumpkin_anime(Clone) pumpkinbomb_edgeboom", output);
+		Assert.Equal(70, Lives);
+		Assert.Equal(1, Play.Get<int>(Game.Instance, "m_iBombs"));
+	}
+
+	[Fact]
+	public void TheStreakDrainsWhileRollingAndPastAHundredTheMonitorLaughs()
+	{
+		Game game = Rolling();
+		Play.Set(game, "m_fStreakValue", 50f);
+		Play.Do("wait 1");
+		Assert.Equal(40, Play.Get<float>(game, "m_fStreakValue"), 0);
+
+		Play.NewGame();
+		Play.Place("Heal", false, -150);
+		Assert.DoesNotContain("play LaughSound", Play.Do("tap 100 400", "wait 0.6"));
+		Play.Place("Sugarpie", true, -150);
+		string output = Play.Do("tap 100 400", "wait 0.2", "show");
+		Assert.Contains("play LaughSound 1", output);
+		Assert.Contains("MainScreen monitorscreen_Happy", output);
+		Assert.Equal(0, Play.Get<float>(Game.Instance, "m_fStreakValue"));
+	}
+
+	[Fact]
+	public void AfterTheForcedGapABadPumpkinComesAndAStackTakesAPartnerOfItsClass()
+	{
+		Game game = Rolling(1);
+		Play.Do("wait 20");
+		var spawned = Play.Pumpkins().Where(p => !p.m_bStackMode).ToList();
+		for (int i = 2; i < spawned.Count; i++)
+			Assert.Contains(spawned.Skip(i - 2).Take(3), p => game.IsBadPumpkin(p) || game.IsSuperPumpkin(p));
+		Pumpkin[] stacked = Play.Pumpkins().Where(p => p.m_bStackMode).ToArray();
+		Assert.NotEmpty(stacked);
+		foreach (Pumpkin top in stacked)
+			Assert.Contains(spawned, p => p.m_MCClass == top.m_MCClass && p.transform.position.x == top.transform.position.x && game.IsBadPumpkin(p));
+	}
+
+	[Fact]
+	public void WhileThreeSuperCrushesArePendingNoMutantOrPossessedStackComes()
+	{
+		Game game = Rolling();
+		Play.Set(game, "m_iSpawnSuperCrushes", 3);
+		Play.Set(game, "m_fSpawnSuperCrushTimer", 1000f);
+		Play.Do("wait 25");
+		Assert.DoesNotContain(Play.Pumpkins(), p => game.IsSuperPumpkin(p) || p.m_bStackMode && p.m_bPossessed);
+		Assert.Equal(3, Play.Get<int>(game, "m_iSpawnSuperCrushes"));
+	}
+}
