@@ -320,3 +320,144 @@ public class BeltTests
 		Assert.Equal(3, Play.Get<int>(game, "m_iSpawnSuperCrushes"));
 	}
 }
+
+public class ResultTests
+{
+	static void LoseTheGame()
+	{
+		for (int i = 0; i < 3; i++)
+		{
+			Play.Place("Bombmutant", false, -150);
+			Play.Do("tap 100 400", "wait 0.6");
+		}
+	}
+
+	[Fact]
+	public void AchievementsCompleteOnceAndTheirPopupsSlideInAndOutOneAfterAnother()
+	{
+		Game game = Play.NewGame();
+		Play.Set(game, "m_iScore", 29);
+		PlayerInfo.GetInstance().m_iTotal = 99;
+		Play.Place("Sugarpie", true, -150);
+		string output = Play.Do("tap 100 400", "wait 0.7", "show");
+		Assert.Contains("play LaughSound 1", output);
+		Assert.Contains("AchievementPopupMedal1 alpha 1", output);
+		Assert.DoesNotContain("AchievementPopupMedal7", output);
+		Assert.Equal(-512, Play.Obj("AchievementPopup").transform.position.x, 0);
+		Assert.Contains("AchievementPopupMedal1", Play.Do("wait 3", "show"));
+		output = Play.Do("wait 0.5", "show");
+		Assert.DoesNotContain("AchievementPopupMedal1", output);
+		Assert.Contains("AchievementPopupMedal7 alpha 1", output);
+
+		game.CheckAchievements();
+		Assert.Empty(Play.Get<System.Collections.Generic.List<int>>(game, "m_Achievements"));
+		Assert.Equal(new[] { true, false, false, false, false, false, true, false, false }, PlayerInfo.GetInstance().m_completedAchievements);
+	}
+
+	[Fact]
+	public void EachAchievementCompletesAtItsThreshold()
+	{
+		Game game = Play.NewGame();
+		PlayerInfo info = PlayerInfo.GetInstance();
+		foreach ((int iScore, int iSpikes, int iTotal, int iDone) in new[] { (99, 24, 499, 2), (100, 25, 500, 7), (300, 25, 1500, 9) })
+		{
+			Play.Set(game, "m_iScore", iScore);
+			Play.Set(game, "m_iSpikes", iSpikes);
+			Play.Set(game, "m_iSkulls", iSpikes);
+			Play.Set(game, "m_iBombs", iSpikes);
+			info.m_iTotal = iTotal;
+			game.CheckAchievements();
+			Assert.Equal(iDone, info.m_completedAchievements.Count(bDone => bDone));
+		}
+		Assert.Equal(9, Play.Get<System.Collections.Generic.List<int>>(game, "m_Achievements").Count);
+	}
+
+	[Fact]
+	public void AtZeroLivesTheGameEndsAndTheResultScreenFollowsWithTheAdAndTheMenuMusic()
+	{
+		Play.NewGame();
+		Play.Set(Game.Instance, "m_iScore", 7);
+		for (int i = 0; i < 2; i++)
+		{
+			Play.Place("Bombmutant", false, -150);
+			Play.Do("tap 100 400", "wait 0.6");
+		}
+		Play.Place("Bombmutant", false, -150);
+		string output = Play.Do("tap 100 400", "wait 0.5", "show");
+		Assert.Contains("play MusicFail 0.7", output);
+		Assert.Contains("play ResultAlarmSound", output);
+		Assert.Contains("play BreakSound", output);
+		Assert.Contains("Crusher crusher_blowup", output);
+		Assert.Contains("MainScreen monitorscreen_Angry", output);
+		Assert.Contains("RedLight redlight_EndlessFlash", output);
+		Assert.Equal(0, Play.Obj("Belt1").GetComponent<DTFlashAnimator>().m_fAnimSpeed);
+		Assert.DoesNotContain("LiftSound", output);
+		output = Play.Do("wait 1.7", "show");
+		Assert.Contains("play LiftSound", output);
+		Assert.Contains("MainMonitor monitor_lift", output);
+		Assert.DoesNotContain("ResultScreenScore", output);
+		output = Play.Do("wait 2", "show");
+		Assert.Contains("ad interstitial shown", output);
+		Assert.Contains("ResultScreenScore \"7\"", output);
+		Assert.Contains("ResultScreenBestScore \"7\"", output);
+		Assert.Contains("ResultScreenBestScores \"7\\n\"", output);
+		Assert.Contains("ResultScreenVideo ending_anim", output);
+		Assert.DoesNotContain("MusicMenu", Play.Do("wait 12.5"));
+		Assert.Contains("play MusicMenu", Play.Do("wait 0.5"));
+		Play.Do("wait 5");
+		Assert.InRange(Play.Obj("MusicMenu").GetComponent<AudioSource>().volume, 0.3f, 0.42f);
+		Play.Boot("Main", true);
+		Assert.Equal(new[] { 7 }, PlayerInfo.GetInstance().m_BestScores);
+	}
+
+	[Fact]
+	public void TheBestScoresStaySortedAndTenLongAndANilScoreIsNotKept()
+	{
+		Game game = Play.NewGame();
+		PlayerInfo.GetInstance().m_BestScores.AddRange(new[] { 100, 90, 80, 70, 60, 40, 30, 20, 10, 5 });
+		Play.Set(game, "m_iScore", 50);
+		game.ShowResultScreen();
+		Assert.Equal(new[] { 100, 90, 80, 70, 60, 50, 40, 30, 20, 10 }, PlayerInfo.GetInstance().m_BestScores);
+		Play.Set(game, "m_iScore", 0);
+		game.ShowResultScreen();
+		Assert.Equal(10, PlayerInfo.GetInstance().m_BestScores.Count);
+		Assert.Contains("ResultScreenScore \"0\"", Play.Do("show"));
+	}
+
+	[Fact]
+	public void RetryStartsAgainAndMenuGoesBackToTheMenu()
+	{
+		Play.NewGame();
+		LoseTheGame();
+		string output = Play.Do("wait 4", "press ResultScreenRetryButton", "show");
+		Assert.Contains("play DropSound", output);
+		Assert.Contains("LivesLabel \"100%\"", output);
+		Assert.Contains("MainMonitor monitor_drop", output);
+		Assert.DoesNotContain("ResultScreen", output);
+		Play.Set(Game.Instance, "m_iGameplayState", Game.GameplayState_HowToPlay);
+		Play.Do("wait 0.2");
+		LoseTheGame();
+		output = Play.Do("wait 4", "press ResultScreenMenuButton", "show");
+		Assert.Contains("PlayButton button", output);
+		Assert.DoesNotContain("LivesLabel", output);
+		Assert.DoesNotContain("ResultScreen", output);
+	}
+
+	[Fact]
+	public void ACriterionNeverRepeatsAndOnlyItsColourIsBad()
+	{
+		Game game = Play.NewGame();
+		string[] classes = { "Sugarpie", "Unripe", "Browned", "Howden", "Cinderella", "Whiteghost", "Heal", "Spikemutant", "Bombmutant" };
+		Pumpkin[] pumpkins = classes.Select(szClass => Play.Place(szClass, true, 400)).ToArray();
+		int iLast = Play.Get<int>(game, "m_iCriteria");
+		for (int i = 0; i < 30; i++)
+		{
+			game.StartNewCriteria();
+			int iCriteria = Play.Get<int>(game, "m_iCriteria");
+			Assert.NotEqual(iLast, iCriteria);
+			iLast = iCriteria;
+			for (int p = 0; p < pumpkins.Length; p++)
+				Assert.Equal(p == iCriteria, game.IsBadPumpkin(pumpkins[p]));
+		}
+	}
+}
