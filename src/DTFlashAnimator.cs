@@ -427,9 +427,11 @@ public class DTFlashAnimator : DTMonoBehaviour
 				{
 					// Carries the overshoot into the next loop: at a duration of 60 frames and a
 					// time of 61, playback resumes at frame 1.
-					m_fCummulativeTime -= (float)m_CurrentAnim.m_fDuration * 0.033333335f;
-					m_fTime -= m_CurrentAnim.m_fDuration;
+					float fCummulativeTime = m_fCummulativeTime - (float)m_CurrentAnim.m_fDuration * 0.033333335f;
+					float fTime = m_fTime - m_CurrentAnim.m_fDuration;
 					ResetAnim();
+					m_fCummulativeTime = fCummulativeTime;
+					m_fTime = fTime;
 					TriggerInitialEvents();
 					UpdateAnimForward(true);
 				}
