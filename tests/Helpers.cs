@@ -27,6 +27,15 @@ static class Play
 	}
 
 	/// <summary>
+	/// A start with no scene of the game's (it logs that the name isn't one): for components built
+	/// by a test.
+	/// </summary>
+	public static void Empty()
+	{
+		Boot("none");
+	}
+
+	/// <summary>
 	/// Runs the commands and returns what they printed.
 	/// </summary>
 	public static string Do(params string[] commands)
