@@ -58,20 +58,25 @@ public class MenuTests
 		string output = Play.Do("wait 1", "press OptionsButton", "show");
 		Assert.Contains("MenuScreenMusicValue \"[Music: On]\"", output);
 		Assert.Contains("MenuScreenSoundsValue \"[Sounds: On]\"", output);
-		output = Play.Do("press MenuScreenMusic", "press MenuScreenSounds", "show");
-		Assert.Contains("MenuScreenMusicValue \"[Music: Off]\"", output);
-		Assert.Contains("MenuScreenSoundsValue \"[Sounds: Off]\"", output);
-		Assert.Contains("play InterfaceSound 0", output);
+		Assert.Contains("MenuScreenMusicValue \"[Music: Off]\"", Play.Do("press MenuScreenMusic", "show"));
 		foreach (string szMusic in new[] { "MusicGame", "MusicFail", "MusicMenu" })
 			Assert.Equal(0, Play.Obj(szMusic).GetComponent<AudioSource>().volume);
 
 		Play.Boot("Main", true);
 		output = Play.Do("wait 1", "press OptionsButton", "show");
-		Assert.Contains("MenuScreenMusicValue \"[Music: Off]\"", output);
-		Assert.Contains("MenuScreenSoundsValue \"[Sounds: Off]\"", output);
 		Assert.Contains("play MusicMenu 0", output + Play.All);
-		Assert.Contains("MenuScreenMusicValue \"[Music: On]\"", Play.Do("press MenuScreenMusic", "show"));
+		Assert.Contains("MenuScreenMusicValue \"[Music: Off]\"", output);
+		Assert.Contains("MenuScreenSoundsValue \"[Sounds: On]\"", output);
+		output = Play.Do("press MenuScreenMusic", "press MenuScreenSounds", "show");
+		Assert.Contains("play InterfaceSound 0", output);
+		Assert.Contains("MenuScreenSoundsValue \"[Sounds: Off]\"", output);
 		Assert.Equal(0.7f, Play.Obj("MusicMenu").GetComponent<AudioSource>().volume);
+		Assert.Equal(0, Play.Obj("Game").GetComponent<AudioSource>().volume);
+
+		Play.Boot("Main", true);
+		output = Play.Do("wait 1", "press OptionsButton", "show");
+		Assert.Contains("MenuScreenMusicValue \"[Music: On]\"", output);
+		Assert.Contains("MenuScreenSoundsValue \"[Sounds: Off]\"", output);
 	}
 
 	[Fact]
