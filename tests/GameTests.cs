@@ -6,8 +6,6 @@ public class GameTests
 {
 	static readonly string[] Colours = { "Orange", "Green", "Brown", "Yellow", "Red", "White" };
 
-	static int Lives { get { return Play.Get<int>(Game.Instance, "m_iLives"); } }
-	static int Score { get { return Play.Get<int>(Game.Instance, "m_iScore"); } }
 
 	[Fact]
 	public void ANewGameShowsTheHudAndOnTheFirstGameTheHowToPlayPanelThenDrawsACriterionAndStartsTheBelt()
@@ -58,8 +56,6 @@ public class GameTests
 
 public class CrushTests
 {
-	static int Lives { get { return Play.Get<int>(Game.Instance, "m_iLives"); } }
-	static int Score { get { return Play.Get<int>(Game.Instance, "m_iScore"); } }
 
 	[Fact]
 	public void ATapOnTheLeftStrikesAndHitsThePumpkinUnderTheCrusher()
@@ -75,7 +71,7 @@ public class CrushTests
 		Assert.Contains("Crusher crusher_crush1 x=-150", output);
 		Assert.Contains("play CrushSound", output);
 		Assert.True(target.m_bTriedCrushing);
-		Assert.True(Score == 1 || Lives < 100);
+		Assert.True(Play.Score == 1 || Play.Lives < 100);
 		Assert.Equal(100, Play.Get<float>(Game.Instance, "m_fTargetConveyorSpeed"));
 	}
 
@@ -85,34 +81,34 @@ public class CrushTests
 		Game game = Play.NewGame();
 		Play.Place("Sugarpie", false, -95);
 		Play.Do("tap 100 400", "wait 0.6");
-		Assert.Equal(100, Lives);
+		Assert.Equal(100, Play.Lives);
 
 		Play.Place("Sugarpie", true, -150);
 		string output = Play.Do("tap 100 400", "wait 0.6", "show");
-		Assert.Equal(1, Score);
+		Assert.Equal(1, Play.Score);
 		Assert.Equal(1, PlayerInfo.GetInstance().m_iTotal);
 		Assert.Contains("ScoreLabel \"1\"", output);
 
 		Play.Place("Sugarpie", false, -150);
 		output = Play.Do("tap 100 400", "wait 0.1", "show", "wait 0.5");
-		Assert.Equal(90, Lives);
+		Assert.Equal(90, Play.Lives);
 		Assert.Contains("play FailSound", output);
 		Assert.Contains("RedLight redlight_Flash", output);
 
 		Play.Place("Unripe", true, -150);
 		Play.Do("tap 100 400", "wait 0.6");
-		Assert.Equal(80, Lives);
+		Assert.Equal(80, Play.Lives);
 
 		Play.Place("Bombmutant", true, -150);
 		output = Play.Do("tap 100 400", "wait 0.1", "show", "wait 0.5");
-		Assert.Equal(40, Lives);
+		Assert.Equal(40, Play.Lives);
 		Assert.Contains("play ScreamSound", output);
 		Assert.Contains("RedLight redlight_LongFlash", output);
 
 		Play.Place("Heal", false, -150);
 		Assert.Contains("play LifeUpSound", Play.Do("tap 100 400", "wait 0.6"));
-		Assert.Equal(50, Lives);
-		Assert.Equal(1, Score);
+		Assert.Equal(50, Play.Lives);
+		Assert.Equal(1, Play.Score);
 	}
 
 	[Fact]
@@ -126,11 +122,11 @@ public class CrushTests
 		float x = mutant.transform.position.x;
 		Play.Do("wait 1");
 		Assert.Equal(x - 70, mutant.transform.position.x, 0);
-		Assert.Equal(0, Score);
+		Assert.Equal(0, Play.Score);
 
 		Play.Place("Spikemutant", true, -150);
 		Assert.Contains("play BigExplosionSound", Play.Do("tap 400 400", "wait 0.6"));
-		Assert.Equal(1, Score);
+		Assert.Equal(1, Play.Score);
 		Assert.Equal(1, Play.Get<int>(Game.Instance, "m_iSpikes"));
 	}
 
@@ -189,9 +185,9 @@ public class CrushTests
 	{
 		Game game = Play.NewGame();
 		game.GainLives(10);
-		Assert.Equal(100, Lives);
+		Assert.Equal(100, Play.Lives);
 		game.TakeLives(150);
-		Assert.Equal(0, Lives);
+		Assert.Equal(0, Play.Lives);
 		foreach ((float fSpeed, float fStep) in new[] { (59f, 15f), (60f, 10f), (119f, 10f), (120f, 5f), (180f, 2f), (239f, 2f), (240f, 1f), (300f, 1f) })
 		{
 			Play.Set(game, "m_fTargetConveyorSpeed", fSpeed);
@@ -202,7 +198,6 @@ public class CrushTests
 
 public class BeltTests
 {
-	static int Lives { get { return Play.Get<int>(Game.Instance, "m_iLives"); } }
 
 	/// <summary>
 	/// A rolling game whose criterion is orange, with nothing of its own yet near the scanner or
@@ -232,7 +227,7 @@ public class BeltTests
 		Assert.Contains("play ScanWarningSound", Play.Do("hold 900 400 0.4"));
 		Play.Place("Sugarpie", false, 60);
 		output = Play.Do("hold 900 400 1");
-		Assert.Single(output.Split('\n').Where(line => line.Contains("play ScanPassSound")));
+		Assert.Single(output.Split('\n'), line => line.Contains("play ScanPassSound"));
 		Play.Place("skullmutant", true, 60);
 		Assert.Contains("play ScanFailSound", Play.Do("hold 900 400 0.4"));
 	}
@@ -256,24 +251,24 @@ public class BeltTests
 		GameCamera camera = Play.Obj("GameCamera").GetComponent<GameCamera>();
 		Play.Place("Sugarpie", false, -505);
 		Play.Do("wait 0.2");
-		Assert.Equal(100, Lives);
+		Assert.Equal(100, Play.Lives);
 
 		Play.Place("Sugarpie", true, -510);
 		string output = Play.Do("wait 0.1", "show");
-		Assert.Equal(90, Lives);
+		Assert.Equal(90, Play.Lives);
 		Assert.Contains("play FailSound", output);
 		Assert.Contains("RedLight redlight_Flash", output);
 		Assert.NotEqual(Vector3.zero, camera.transform.position);
 
 		Play.Place("skullmutant", true, -510);
 		Assert.Contains("RedLight redlight_LongFlash", Play.Do("wait 0.1", "show"));
-		Assert.Equal(70, Lives);
+		Assert.Equal(70, Play.Lives);
 
 		Play.Place("Bombmutant", true, -510);
 		output = Play.Do("wait 0.1", "show");
 		Assert.Contains("play EdgeExplosionSound", output);
 		Assert.Contains("Bombmutant_pumpkin_anime(Clone) pumpkinbomb_edgeboom", output);
-		Assert.Equal(70, Lives);
+		Assert.Equal(70, Play.Lives);
 		Assert.Equal(1, Play.Get<int>(Game.Instance, "m_iBombs"));
 	}
 

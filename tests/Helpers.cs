@@ -79,6 +79,9 @@ static class Play
 		return World.Objects().First(go => go.name == szName);
 	}
 
+	public static int Lives { get { return Get<int>(global::Game.Instance, "m_iLives"); } }
+	public static int Score { get { return Get<int>(global::Game.Instance, "m_iScore"); } }
+
 	public static List<Pumpkin> Pumpkins()
 	{
 		return Get<List<Pumpkin>>(global::Game.Instance, "m_Pumpkins");
