@@ -41,7 +41,7 @@ static class Scenes
 	}
 
 	/// <summary>
-	/// An object of the scene being built, with its components, at (x, y).
+	/// An object of the scene or prefab being built, with its components.
 	/// </summary>
 	static GameObject O(string szName, GameObject parent, params Type[] components)
 	{
@@ -61,8 +61,7 @@ static class Scenes
 	}
 
 	/// <summary>
-	/// An object whose DTFlashAnimator plays these animations; the first is its looping default
-	/// when bDefault is set.
+	/// An object whose DTFlashAnimator plays these animations of anims/, with its script, if any.
 	/// </summary>
 	static GameObject Anim(string szName, GameObject parent, Type script, params string[] anims)
 	{
