@@ -372,13 +372,8 @@ public class ResultTests
 	{
 		Play.NewGame();
 		Play.Set(Game.Instance, "m_iScore", 7);
-		for (int i = 0; i < 2; i++)
-		{
-			Play.Place("Bombmutant", false, -150);
-			Play.Do("tap 100 400", "wait 0.6");
-		}
-		Play.Place("Bombmutant", false, -150);
-		string output = Play.Do("tap 100 400", "wait 0.5", "show");
+		LoseTheGame();
+		string output = Play.All + Play.Do("show");
 		Assert.Contains("play MusicFail 0.7", output);
 		Assert.Contains("play ResultAlarmSound", output);
 		Assert.Contains("play BreakSound", output);
