@@ -6,7 +6,6 @@ public class GameTests
 {
 	static readonly string[] Colours = { "Orange", "Green", "Brown", "Yellow", "Red", "White" };
 
-
 	[Fact]
 	public void ANewGameShowsTheHudAndOnTheFirstGameTheHowToPlayPanelThenDrawsACriterionAndStartsTheBelt()
 	{
