@@ -212,6 +212,9 @@ static class Scenes
 		anims.AddRange(extraAnims);
 		GameObject go = Anim(szClass, null, script, anims.ToArray());
 		At(O("StackAnchor", go), 0, 60);
+		DTFlashAnimator animator = go.GetComponent<DTFlashAnimator>();
+		animator.m_szDefaultAnim = "pumpkin_idle";
+		animator.m_bResetAnimOnActivate = true;
 		Pumpkin pumpkin = go.GetComponent<Pumpkin>();
 		pumpkin.m_szIdleAnim = "pumpkin_idle";
 		pumpkin.m_szExplodeAnims = new List<string> { "pumpkin_explode" };

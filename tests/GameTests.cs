@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -72,6 +74,18 @@ public class CrushTests
 		Assert.True(target.m_bTriedCrushing);
 		Assert.True(Play.Score == 1 || Play.Lives < 100);
 		Assert.Equal(100, Play.Get<float>(Game.Instance, "m_fTargetConveyorSpeed"));
+
+		// Back in the pool, the crushed pumpkin comes in again by the spawn, idle.
+		Assert.Equal("pumpkin_explode", target.GetComponent<DTFlashAnimator>().GetCurrentAnim().m_szName);
+		List<Pumpkin> pool = Play.Get<List<Pumpkin>>(Game.Instance, "m_AllPumpkins");
+		while (!pool.Contains(target))
+			Play.Do("wait 0.034");
+		Pumpkin[] others = pool.Where(p => p != target).ToArray();
+		pool.RemoveAll(p => p != target);
+		while (!target.gameObject.activeSelf)
+			Play.Do("wait 0.034");
+		pool.AddRange(others);
+		Assert.Contains(target.name + " pumpkin_idle x=" + target.transform.position.x.ToString("0.##", CultureInfo.InvariantCulture), Play.Do("show"));
 	}
 
 	[Fact]
