@@ -416,7 +416,7 @@ public class Game : DTMonoBehaviour
 
 		  			if(m_Crusher.m_iState != Crusher.State_CrushPause)
 		  			{
-				  		m_fConveyorSpeed = Mathf.MoveTowards(m_fConveyorSpeed, m_fTargetConveyorSpeed, ConveyorSpeedInterpSpeed);
+				  		m_fConveyorSpeed = Mathf.MoveTowards(m_fConveyorSpeed, m_fTargetConveyorSpeed, ConveyorSpeedInterpSpeed * fDeltaTime);
 
 				  		for(int i=0; i<m_Belts.Count; i++)
 				  		{
@@ -697,7 +697,7 @@ public class Game : DTMonoBehaviour
 		  			// off and are returned to their pools.
 		  			if(m_Crusher.m_iState != Crusher.State_CrushPause)
 		  			{
-				  		m_fConveyorSpeed = Mathf.MoveTowards(m_fConveyorSpeed, 0, ConveyorSpeedInterpSpeedStop);
+				  		m_fConveyorSpeed = Mathf.MoveTowards(m_fConveyorSpeed, 0, ConveyorSpeedInterpSpeedStop * fDeltaTime);
 
 				  		for(int i=0; i<m_Belts.Count; i++)
 				  		{

@@ -219,6 +219,7 @@ public class BeltTests
 	static Game Rolling(int iSeed = 11)
 	{
 		Play.Game(iSeed);
+		Play.Do("wait 1");
 		Play.Set(Game.Instance, "m_iCriteria", Game.Criteria_Orange);
 		return Game.Instance;
 	}
@@ -306,7 +307,7 @@ public class BeltTests
 	[Fact]
 	public void AfterTheForcedGapABadPumpkinComesAndAStackTakesAPartnerOfItsClass()
 	{
-		Game game = Rolling(1);
+		Game game = Rolling(3);
 		Play.Do("wait 20");
 		var spawned = Play.Pumpkins().Where(p => !p.m_bStackMode).ToList();
 		for (int i = 2; i < spawned.Count; i++)
@@ -331,12 +332,16 @@ public class BeltTests
 
 public class ResultTests
 {
+	/// <summary>
+	/// Three bombs struck one after another; this returns just after the third hit ends the game.
+	/// </summary>
 	static void LoseTheGame()
 	{
 		for (int i = 0; i < 3; i++)
 		{
+			Play.Do("wait 0.5");
 			Play.Place("Bombmutant", false, -150);
-			Play.Do("tap 100 400", "wait 0.6");
+			Play.Do("tap 100 400", "wait 0.1");
 		}
 	}
 
@@ -383,9 +388,16 @@ public class ResultTests
 	[Fact]
 	public void AtZeroLivesTheGameEndsAndTheResultScreenFollowsWithTheAdAndTheMenuMusic()
 	{
-		Play.NewGame();
+		Play.Game(1);
 		Play.Set(Game.Instance, "m_iScore", 7);
 		LoseTheGame();
+		DTFlashAnimator belt = Play.Obj("Belt1").GetComponent<DTFlashAnimator>();
+		float fBeltSpeed = belt.m_fAnimSpeed;
+		Pumpkin pumpkin = Play.Pumpkins().First(p => p.m_bMoving);
+		float x = pumpkin.transform.position.x;
+		Play.Do("wait 0.3");
+		Assert.InRange(belt.m_fAnimSpeed, 0.001f, fBeltSpeed - 0.001f);
+		Assert.True(pumpkin.transform.position.x < x);
 		string output = Play.All + Play.Do("show");
 		Assert.Contains("play MusicFail 0.7", output);
 		Assert.Contains("play ResultAlarmSound", output);
@@ -393,9 +405,9 @@ public class ResultTests
 		Assert.Contains("Crusher crusher_blowup", output);
 		Assert.Contains("MainScreen monitorscreen_Angry", output);
 		Assert.Contains("RedLight redlight_EndlessFlash", output);
-		Assert.Equal(0, Play.Obj("Belt1").GetComponent<DTFlashAnimator>().m_fAnimSpeed);
 		Assert.DoesNotContain("LiftSound", output);
 		output = Play.Do("wait 1.7", "show");
+		Assert.Equal(0, belt.m_fAnimSpeed);
 		Assert.Contains("play LiftSound", output);
 		Assert.Contains("MainMonitor monitor_lift", output);
 		Assert.DoesNotContain("ResultScreenScore", output);
