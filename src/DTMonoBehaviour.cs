@@ -90,6 +90,7 @@ public class DTMonoBehaviour : MonoBehaviour
     public void DispatchEvent(DTEvent evt)
     {
         evt.SetSender(this);
+        bool bWasDispatching = m_bDispatchingEvent;
         m_bDispatchingEvent = true;
 
         // The Hashtable returns null for an unknown name, so a name with no listeners dispatches
@@ -104,9 +105,12 @@ public class DTMonoBehaviour : MonoBehaviour
             }
         }
 
-        // Cleared before pending work is applied so those calls take effect now instead of
-        // queueing again.
-        m_bDispatchingEvent = false;
+        // A dispatch from inside a listener leaves the pending work to the outer one. The outermost
+        // clears the flag before applying it so those calls take effect now instead of queueing
+        // again.
+        m_bDispatchingEvent = bWasDispatching;
+        if (m_bDispatchingEvent)
+            return;
 
         // Adds are applied before removes, so a pair queued in one dispatch ends with the listener
         // removed.

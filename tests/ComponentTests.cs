@@ -20,6 +20,17 @@ public class Swapper : DTMonoBehaviour
 	}
 }
 
+/// <summary>
+/// On each event it hears, dispatches Pong from the sender.
+/// </summary>
+public class Relay : DTMonoBehaviour
+{
+	public override void OnEvent(DTEvent evt)
+	{
+		evt.GetSender().DispatchEvent("Pong");
+	}
+}
+
 public class ComponentTests
 {
 	[Fact]
@@ -44,6 +55,17 @@ public class ComponentTests
 		dispatcher.DispatchEvent("Ping");
 		dispatcher.DispatchEvent("Pong");
 		Assert.Equal(5, listener.Heard.Count);
+
+		// A dispatch from inside a listener leaves the outer one's changes queued.
+		Listener first = go.AddComponent<Listener>(), second = go.AddComponent<Listener>();
+		Swapper outerSwapper = go.AddComponent<Swapper>();
+		outerSwapper.Other = second;
+		dispatcher.AddEventListener("Outer", go.AddComponent<Relay>());
+		dispatcher.AddEventListener("Outer", outerSwapper);
+		dispatcher.AddEventListener("Outer", first);
+		dispatcher.DispatchEvent("Outer");
+		Assert.Equal(new[] { "Outer" }, first.Heard);
+		Assert.Empty(second.Heard);
 	}
 
 	[Fact]
