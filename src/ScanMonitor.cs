@@ -53,10 +53,11 @@ public class ScanMonitor : DTMonoBehaviour
       if (m_fCharge > 0)
       {
         m_fCharge = Mathf.Max(m_fCharge - ChargeDecrease*fdeltaTime, 0);
-        // Max clamps the charge at exactly 0, so an empty charge always ends the scan by itself.
-        if (m_fCharge == 0)
-          StopScan();
       }
+      // Max clamps the charge at exactly 0, so an empty charge always ends the scan by itself,
+      // even one that was empty when the scan started.
+      if (m_fCharge == 0)
+        StopScan();
     }
     else
     {

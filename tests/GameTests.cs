@@ -256,6 +256,13 @@ public class BeltTests
 		Assert.Equal(0.4f, Play.Get<float>(scanner, "m_fCharge"), 1);
 		Play.Do("wait 2", "hold 900 400 4");
 		Assert.Equal(0.27f, Play.Get<float>(scanner, "m_fCharge"), 1);
+
+		// A scan started on an empty charge ends at once, and the charge refills.
+		Play.Set(scanner, "m_fCharge", 0f);
+		scanner.StartScan();
+		Play.Do("wait 0.1");
+		Assert.False(scanner.IsScanning());
+		Assert.True(Play.Get<float>(scanner, "m_fCharge") > 0);
 	}
 
 	[Fact]
