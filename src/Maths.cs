@@ -74,11 +74,11 @@ class Maths
 	    fAngleA %= 360;
 	    fAngleB %= 360;
 	 
-	    if (fAngleA - fAngleB < -180) 
+	    while (fAngleA - fAngleB < -180) 
 	    { 
 	        fAngleA += 360; 
 	    }
-	    else if (fAngleA - fAngleB > 180) 
+	    while (fAngleA - fAngleB > 180) 
 	    {
 	        fAngleA -= 360;
 	    }

@@ -204,6 +204,7 @@ public class ComponentTests
 		Assert.Equal(315, Maths.GetAngleYFromDir(new Vector3(0.70710678f, 0, -0.70710678f)), 3);
 		Assert.Equal(20, Maths.GetShortestAngleBetween(350, 10));
 		Assert.Equal(-20, Maths.GetShortestAngleBetween(10, 350));
+		Assert.Equal(-20, Maths.GetShortestAngleBetween(-350, 350));
 		Assert.Equal(3.14f, Maths.Round(3.14159f, 0.01f), 4);
 	}
 
