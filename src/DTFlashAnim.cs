@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class DTFlashAnim : ScriptableObject
 {
@@ -15,7 +16,7 @@ public class DTFlashAnim : ScriptableObject
 	/// <summary>
 	/// Parses newline-separated text: line 0 is the name, line 1 the duration in frames, every
 	/// later line one track whose key frames are separated by '|' and whose fields are separated by
-	/// ','.
+	/// ','. Numbers take a decimal point whatever the device's own separator.
 	/// </summary>
 	public void LoadData(string szData)
 	{
@@ -29,7 +30,7 @@ public class DTFlashAnim : ScriptableObject
 		m_szName = szTracks[0];
 
 		// duration
-		m_fDuration = System.Convert.ToSingle(szTracks[1]);
+		m_fDuration = System.Convert.ToSingle(szTracks[1], CultureInfo.InvariantCulture);
 
 		// tracks
 		for(int t=2; t<szTracks.Length; ++t)
@@ -52,7 +53,7 @@ public class DTFlashAnim : ScriptableObject
 				int i = 0;
 				
 				// time
-				keyFrame.m_fTime = System.Convert.ToSingle(szAttributes[i++]);
+				keyFrame.m_fTime = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
 
 				if(i < attrCount)
 				{
@@ -65,27 +66,27 @@ public class DTFlashAnim : ScriptableObject
 						keyFrame.m_szObjectName = szAttributes[i++];
 						
 						// transform
-						keyFrame.m_fTransformX = System.Convert.ToSingle(szAttributes[i++]);
-						keyFrame.m_fTransformY = System.Convert.ToSingle(szAttributes[i++]);
+						keyFrame.m_fTransformX = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
+						keyFrame.m_fTransformY = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
 						
 						// position
-						keyFrame.m_fPosX = System.Convert.ToSingle(szAttributes[i++]);
-						keyFrame.m_fPosY = System.Convert.ToSingle(szAttributes[i++]);
+						keyFrame.m_fPosX = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
+						keyFrame.m_fPosY = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
 						
 						// skew
-						keyFrame.m_fSkewX = System.Convert.ToSingle(szAttributes[i++]);
-						keyFrame.m_fSkewY = System.Convert.ToSingle(szAttributes[i++]);
+						keyFrame.m_fSkewX = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
+						keyFrame.m_fSkewY = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
 						
 						// scale
-						keyFrame.m_fScaleX = System.Convert.ToSingle(szAttributes[i++]);
-						keyFrame.m_fScaleY = System.Convert.ToSingle(szAttributes[i++]);
+						keyFrame.m_fScaleX = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
+						keyFrame.m_fScaleY = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
 						
 						// alpha
-						keyFrame.m_fAlpha = System.Convert.ToSingle(szAttributes[i++]);
-						keyFrame.m_fBrightness = System.Convert.ToSingle(szAttributes[i++]);
+						keyFrame.m_fAlpha = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
+						keyFrame.m_fBrightness = System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture);
 						
 						// tween
-						keyFrame.m_bTween = (System.Convert.ToSingle(szAttributes[i++]) == 0 ? false : true);
+						keyFrame.m_bTween = (System.Convert.ToSingle(szAttributes[i++], CultureInfo.InvariantCulture) == 0 ? false : true);
 					}
 
 					// events

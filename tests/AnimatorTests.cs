@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -17,7 +18,7 @@ public class Listener : DTMonoBehaviour
 
 public class AnimatorTests
 {
-	const string Walk = "walk\n10\n0,Body,0,0,0,0,0,0,1,1,100,100,1|10,Body,0,0,1000,0,0,0,2,2,50,100,0";
+	const string Walk = "walk\n10\n0,Body,0,0,0,0,0,0,1,1,100,100,1|10,Body,0,0,1000,0,0,0,2,2,50.5,100,0";
 	const string Events = "events\n6\n0,Start|2,A|4,B";
 
 	/// <summary>
@@ -50,12 +51,16 @@ public class AnimatorTests
 	[Fact]
 	public void PlaysSendsEventsAndEndsAndMovesAndColoursItsPartsFromTheKeyFrames()
 	{
+		// The data's decimal point holds on a device whose own separator is a comma.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		DTFlashAnimator animator = Build(out Listener listener, out Mesh mesh, Walk, Events);
+		CultureInfo.CurrentCulture = culture;
 		animator.PlayAnim("walk");
 		Play.Do("wait 0.167");
 		Assert.Equal(5, animator.GetTime());
 		Assert.Equal(new Vector3(6.5f, 1.5f, 0), mesh.vertices[0]);
-		Assert.Equal(new Color(1, 1, 1, 0.75f), mesh.colors[1]);
+		Assert.Equal(new Color(1, 1, 1, 0.7525f), mesh.colors[1]);
 
 		animator.PlayAnim("events");
 		Assert.Equal(new[] { "Start" }, listener.Heard);
