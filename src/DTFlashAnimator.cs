@@ -435,6 +435,8 @@ public class DTFlashAnimator : DTMonoBehaviour
 					TriggerInitialEvents();
 					UpdateAnimForward(true);
 				}
+				else if(!m_bAnimChanged)
+					m_bPlaying = false;
 			}
 			
 			// update parts

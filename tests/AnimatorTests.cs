@@ -68,6 +68,8 @@ public class AnimatorTests
 		Assert.Equal(new[] { "Start", "A" }, listener.Heard);
 		Play.Do("wait 0.1");
 		Assert.Equal(new[] { "Start", "A", "B", "Event_AnimEnded" }, listener.Heard);
+		Play.Do("wait 0.1");
+		Assert.Equal(new[] { "Start", "A", "B", "Event_AnimEnded" }, listener.Heard);
 		Assert.False(animator.transform.Find("Body").gameObject.activeSelf);
 	}
 
