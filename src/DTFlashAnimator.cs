@@ -37,7 +37,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 	
 	// current animation
 	private DTFlashAnim				m_CurrentAnim;
-	private float					m_fCummulativeTime;
+	private float					m_fCumulativeTime;
 	private float					m_fTime;
 	private bool					m_bLoopAnim;
 	private bool					m_bAnimChanged;
@@ -270,9 +270,9 @@ public class DTFlashAnimator : DTMonoBehaviour
 			ResetAnim();
 			if(fTime >= 0)
 			{
-				m_fCummulativeTime = fTime;
+				m_fCumulativeTime = fTime;
 				// 0.033333335 s is one frame at 30 fps; rounding up means 0.05 s gives frame 2.
-				m_fTime = Mathf.Ceil(m_fCummulativeTime / 0.033333335f);
+				m_fTime = Mathf.Ceil(m_fCumulativeTime / 0.033333335f);
 				UpdateAnimForward(false);
 			}
 			if(!m_bRunningOnce && fTime < 0)
@@ -336,7 +336,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 	/// </summary>
 	private void ResetAnim()
 	{
-		m_fCummulativeTime = 0;
+		m_fCumulativeTime = 0;
 		m_fTime = 0;
 		for(int i=0; i<m_CurrentAnim.m_Tracks.Count; ++i)
 		{
@@ -404,13 +404,13 @@ public class DTFlashAnimator : DTMonoBehaviour
 			// so the animation follows the audio even after hitches.
 			if(m_SyncSound && m_SyncSound.isPlaying)
 			{
-				m_fCummulativeTime = m_SyncSound.time;
+				m_fCumulativeTime = m_SyncSound.time;
 			}
 			else
 			{
-				m_fCummulativeTime += fFrameDelta;
+				m_fCumulativeTime += fFrameDelta;
 			}
-			m_fTime = Mathf.Ceil(m_fCummulativeTime / 0.033333335f);
+			m_fTime = Mathf.Ceil(m_fCumulativeTime / 0.033333335f);
 			
 			// animate parts
 			UpdateAnimForward(true);
@@ -427,10 +427,10 @@ public class DTFlashAnimator : DTMonoBehaviour
 				{
 					// Carries the overshoot into the next loop: at a duration of 60 frames and a
 					// time of 61, playback resumes at frame 1.
-					float fCummulativeTime = m_fCummulativeTime - (float)m_CurrentAnim.m_fDuration * 0.033333335f;
+					float fCumulativeTime = m_fCumulativeTime - (float)m_CurrentAnim.m_fDuration * 0.033333335f;
 					float fTime = m_fTime - m_CurrentAnim.m_fDuration;
 					ResetAnim();
-					m_fCummulativeTime = fCummulativeTime;
+					m_fCumulativeTime = fCumulativeTime;
 					m_fTime = fTime;
 					TriggerInitialEvents();
 					UpdateAnimForward(true);

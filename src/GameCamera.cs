@@ -52,13 +52,13 @@ public class GameCamera : DTMonoBehaviour
     {
       CameraShake shake = m_Shakes[shakeIndex];
 
-      float foIntensity = 0;
+      float fIntensity = 0;
 
       // A duration of -1 marks an endless shake that holds full intensity until StopShake gives it
       // finite timing.
       if (shake.m_fShakeDuration == -1)
       {
-        foIntensity = shake.m_fShakeIntensity;
+        fIntensity = shake.m_fShakeIntensity;
       }
       else
       {
@@ -68,17 +68,17 @@ public class GameCamera : DTMonoBehaviour
           {
             // Fade-in ramps linearly from zero. With fade-in 0.5, timer 0.25 and intensity 2, this
             // gives 1.
-            foIntensity = ((shake.m_fShakeTimer/shake.m_fShakeFadeInDuration) * shake.m_fShakeIntensity);
+            fIntensity = ((shake.m_fShakeTimer/shake.m_fShakeFadeInDuration) * shake.m_fShakeIntensity);
           }
           else if (shake.m_fShakeTimer > (shake.m_fShakeFadeInDuration + shake.m_fShakeDuration))
           {
             // Fade-out ramps linearly down to zero. With fade-in 1, duration 2, fade-out 1 and
             // timer 3.5, this gives (1 + (2 - 2.5) / 1) = 0.5 of full intensity.
-            foIntensity = ((1+((shake.m_fShakeDuration - (shake.m_fShakeTimer - shake.m_fShakeFadeInDuration))/shake.m_fShakeFadeOutDuration) ) * shake.m_fShakeIntensity);
+            fIntensity = ((1+((shake.m_fShakeDuration - (shake.m_fShakeTimer - shake.m_fShakeFadeInDuration))/shake.m_fShakeFadeOutDuration) ) * shake.m_fShakeIntensity);
           }
           else
           {
-            foIntensity = shake.m_fShakeIntensity;
+            fIntensity = shake.m_fShakeIntensity;
           }
 
           shake.m_fShakeTimer += fDeltaTime;
@@ -91,9 +91,9 @@ public class GameCamera : DTMonoBehaviour
         }
       }
 
-      if (foIntensity > fMaxIntensity)
+      if (fIntensity > fMaxIntensity)
       {
-        fMaxIntensity = foIntensity;
+        fMaxIntensity = fIntensity;
       }
     }
 

@@ -39,7 +39,7 @@ public class MainMonitor : DTMonoBehaviour
   /// <summary>
   /// Criteria values other than these six leave the current screen animation unchanged.
   /// </summary>
-  public void PlayCritieraAnim ()
+  public void PlayCriteriaAnim ()
   {
     if (m_iCriteria == Game.Criteria_Orange)
     {
@@ -98,7 +98,7 @@ public class MainMonitor : DTMonoBehaviour
     }
     else
     {
-      PlayCritieraAnim();
+      PlayCriteriaAnim();
     }
   }
 
