@@ -427,7 +427,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 				{
 					// Carries the overshoot into the next loop: at a duration of 60 frames and a
 					// time of 61, playback resumes at frame 1.
-					float fCumulativeTime = m_fCumulativeTime - (float)m_CurrentAnim.m_fDuration * 0.033333335f;
+					float fCumulativeTime = m_fCumulativeTime - m_CurrentAnim.m_fDuration * 0.033333335f;
 					float fTime = m_fTime - m_CurrentAnim.m_fDuration;
 					ResetAnim();
 					m_fCumulativeTime = fCumulativeTime;
@@ -554,7 +554,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 				// get part object
 				if(partObject)
 				{
-					if((bool)partObject.m_Transform == false)
+					if(!partObject.m_Transform)
 						continue;
 
 					if(!partObject.gameObject.activeSelf)
@@ -618,7 +618,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 	{
 		if(track.m_NextFrame != null && track.m_NextFrame.m_szObjectName != string.Empty && track.m_CurrentFrame.m_bTween == true)
 		{
-			float fWeight = (float)(m_fTime - track.m_CurrentFrame.m_fTime) / (float)(track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
+			float fWeight = (m_fTime - track.m_CurrentFrame.m_fTime) / (track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
 			Vector2 position = new Vector2((1.0f - fWeight) * track.m_CurrentFrame.m_fPosX + fWeight * track.m_NextFrame.m_fPosX, (1.0f - fWeight) * track.m_CurrentFrame.m_fPosY + fWeight * track.m_NextFrame.m_fPosY);
 			return position;
 		}
@@ -629,7 +629,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 	{
 		if(track.m_NextFrame != null && track.m_NextFrame.m_szObjectName != string.Empty && track.m_CurrentFrame.m_bTween == true)
 		{
-			float fWeight = (float)(m_fTime - track.m_CurrentFrame.m_fTime) / (float)(track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
+			float fWeight = (m_fTime - track.m_CurrentFrame.m_fTime) / (track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
 			// DeltaAngle takes the short way round: from 350 to 10 degrees it turns through 20,
 			// not -340.
 			float fSkewX = track.m_CurrentFrame.m_fSkewX + (fWeight * Mathf.DeltaAngle(track.m_CurrentFrame.m_fSkewX, track.m_NextFrame.m_fSkewX));
@@ -642,7 +642,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 	{
 		if(track.m_NextFrame != null && track.m_NextFrame.m_szObjectName != string.Empty && track.m_CurrentFrame.m_bTween == true)
 		{
-			float fWeight = (float)(m_fTime - track.m_CurrentFrame.m_fTime) / (float)(track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
+			float fWeight = (m_fTime - track.m_CurrentFrame.m_fTime) / (track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
 			float skewY = track.m_CurrentFrame.m_fSkewY + (fWeight * Mathf.DeltaAngle(track.m_CurrentFrame.m_fSkewY, track.m_NextFrame.m_fSkewY));
 			return skewY;
 		}
@@ -653,7 +653,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 	{
 		if(track.m_NextFrame != null && track.m_NextFrame.m_szObjectName != string.Empty && track.m_CurrentFrame.m_bTween == true)
 		{
-			float fWeight = (float)(m_fTime - track.m_CurrentFrame.m_fTime) / (float)(track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
+			float fWeight = (m_fTime - track.m_CurrentFrame.m_fTime) / (track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
 			Vector2 scale = new Vector2((1.0f - fWeight) * track.m_CurrentFrame.m_fScaleX + fWeight * track.m_NextFrame.m_fScaleX, (1.0f - fWeight) * track.m_CurrentFrame.m_fScaleY + fWeight * track.m_NextFrame.m_fScaleY);
 			return scale;
 		}
@@ -664,7 +664,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 	{
 		if(track.m_NextFrame != null && track.m_NextFrame.m_szObjectName != string.Empty && track.m_CurrentFrame.m_bTween == true)
 		{
-			float fWeight = (float)(m_fTime - track.m_CurrentFrame.m_fTime) / (float)(track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
+			float fWeight = (m_fTime - track.m_CurrentFrame.m_fTime) / (track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
 			float fAlpha = (1.0f - fWeight) * track.m_CurrentFrame.m_fAlpha + fWeight * track.m_NextFrame.m_fAlpha;
 			return fAlpha;
 		}
@@ -675,7 +675,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 	{
 		if(track.m_NextFrame != null && track.m_NextFrame.m_szObjectName != string.Empty && track.m_CurrentFrame.m_bTween == true)
 		{
-			float fWeight = (float)(m_fTime - track.m_CurrentFrame.m_fTime) / (float)(track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
+			float fWeight = (m_fTime - track.m_CurrentFrame.m_fTime) / (track.m_NextFrame.m_fTime - track.m_CurrentFrame.m_fTime);
 			float fBrightness = (1.0f - fWeight) * track.m_CurrentFrame.m_fBrightness + fWeight * track.m_NextFrame.m_fBrightness;
 			return fBrightness;
 		}

@@ -1225,7 +1225,7 @@ public class Game : DTMonoBehaviour
 		m_MusicFail.volume = (m_PlayerInfo.m_bMusic ? 0.7f : 0.0f);
 
 		// The sound option mutes this component's source, the one PlaySFX uses for every effect.
-		audio.volume = (float)(m_PlayerInfo.m_bSound ? 1 : 0);
+		audio.volume = (m_PlayerInfo.m_bSound ? 1 : 0);
 	}
 
 	public void UpdateOptionsPanel()

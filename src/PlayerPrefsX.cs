@@ -129,7 +129,7 @@ class PlayerPrefsX
 		float[] result = new float[values.Length];
 		for (int i = 0; i < values.Length; i++)
 		{ 
-			result[i] = (float)System.Convert.ToSingle(values[i]); 
+			result[i] = System.Convert.ToSingle(values[i]); 
 		}
 		return result;
 	  } 
@@ -260,7 +260,7 @@ class PlayerPrefsX
 		List<int> result = new List<int>();
 		for (int i = 0; i < values.Length; i++)
 		{ 
-			result.Add((int)System.Convert.ToInt32(values[i]));
+			result.Add(System.Convert.ToInt32(values[i]));
 		}
 		return result;
 	  } 
@@ -304,7 +304,7 @@ class PlayerPrefsX
 		List<float> result = new List<float>();
 		for (int i = 0; i < values.Length; i++)
 		{ 
-			result.Add((float)System.Convert.ToSingle(values[i]));
+			result.Add(System.Convert.ToSingle(values[i]));
 		}
 		return result;
 	  } 
@@ -350,7 +350,7 @@ class PlayerPrefsX
 		for (int i = 0; i < values.Length; i++)
 		{ 
 			// Any stored number other than 1 reads back as false.
-			result.Add((int)System.Convert.ToInt32(values[i]) == 1);
+			result.Add(System.Convert.ToInt32(values[i]) == 1);
 		}
 		return result;
 	  } 
@@ -426,7 +426,7 @@ class PlayerPrefsX
 
     public static int GetInt(string key, int defaultValue)
     {
-        return PlayerPrefsObscured.GetInt(key, (int)defaultValue);
+        return PlayerPrefsObscured.GetInt(key, defaultValue);
     }
 
     public static void SetFloat(string key, float fValue)
@@ -441,7 +441,7 @@ class PlayerPrefsX
 
     public static float GetFloat(string key, float defaultValue)
     {
-        return PlayerPrefsObscured.GetFloat(key, (float)defaultValue);
+        return PlayerPrefsObscured.GetFloat(key, defaultValue);
     }
 
     public static void SetString(string key, string szValue)
@@ -456,7 +456,7 @@ class PlayerPrefsX
 
     public static string GetString(string key, string defaultValue)
     {
-        return PlayerPrefsObscured.GetString(key, (string)defaultValue);
+        return PlayerPrefsObscured.GetString(key, defaultValue);
     }
 
     /// <summary>

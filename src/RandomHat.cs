@@ -60,7 +60,7 @@ public class RandomHat<T>
 		}
 		
 		// The int overload of Range excludes the upper bound, so the index stays in range.
-		int iRand = Mathf.FloorToInt (UnityEngine.Random.Range (0, m_HatValues.Count));
+		int iRand = UnityEngine.Random.Range (0, m_HatValues.Count);
 		T randomValue = m_HatValues[iRand];
 		m_HatValues.RemoveAt(iRand);
 		
