@@ -768,7 +768,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 				// frame to frame.
 				Vector3 v = partObject.m_Vertices[i];
 				v = matrix.MultiplyPoint3x4(v);
-				vertices[i] = new Vector3(v.x, v.y, v.z);
+				vertices[i] = v;
 			}
 		}
 		partObject.m_Mesh.vertices = vertices;
@@ -790,7 +790,7 @@ public class DTFlashAnimator : DTMonoBehaviour
 		{
 			Color color = GetHierarchicColor(partObject);
 			if(color != new Color(1, 1, 1, 1))
-				SetSpriteColor(partObject, new Color(color.r, color.g, color.b, color.a));
+				SetSpriteColor(partObject, color);
 			else
 				SetSpriteColor(partObject, new Color(1, 1, 1, 1));
 		}

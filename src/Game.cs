@@ -1340,8 +1340,6 @@ public class Game : DTMonoBehaviour
 
 		// The best scores stay sorted in descending order, capped at 10 entries. A score of 0 is
 		// never recorded.
-		int iOldBestScore = (m_PlayerInfo.m_BestScores.Count > 0) ? m_PlayerInfo.m_BestScores[0] : 0;
-
 		if(m_iScore > 0)
 		{
 			m_PlayerInfo.m_BestScores.Add(m_iScore);
@@ -1721,8 +1719,6 @@ public class Game : DTMonoBehaviour
 	{
 		// Steps by target speed: 15 below 60, 10 below 120, 5 below 180, 2 below 240, and 1 above
 		// that. From the base of 90 the first hit gives 100 and the next 110.
-		float fRatio = (m_fTargetConveyorSpeed - SpeedBase) / (SpeedMax - SpeedBase);
-
 		if(m_fTargetConveyorSpeed < (SpeedMax * 0.2f))
 		{
 			return 15;

@@ -319,14 +319,14 @@ class PlayerPrefsX
 	    if (array.Count > 0) 
 	    { 
 	      // Bools are stored as 1 and 0 so GetBools can parse them as ints.
-	      string stringValue = new StringBuilder().ToString(); 
+	      string stringValue = string.Empty; 
 	      int i;
 		  for (i = 0; i < array.Count - 1; i++)
 	      {
 		        stringValue += array[i] ? 1 + "|" : 0 + "|"; 
 		  }
 		  stringValue += array[i] ? 1 : 0;
-	      PlayerPrefsObscured.SetString(key, stringValue.ToString()); 
+	      PlayerPrefsObscured.SetString(key, stringValue); 
 	    } 
 	    else 
 	    { 
